@@ -41,6 +41,13 @@ namespace CydeVo
             {
                 baseAddress = "http://test-site.cardservice.example/";
             }
+            // An optional "host" setting, such as a card service on this machine, takes the place
+            // of the evn server.
+            string configuredHost = AppConfig.getValue("host");
+            if (!string.IsNullOrEmpty(configuredHost))
+            {
+                baseAddress = configuredHost;
+            }
             client = new HttpClient();
             client.BaseAddress = new Uri(baseAddress);
             host = baseAddress;
