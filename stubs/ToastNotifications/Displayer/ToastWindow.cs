@@ -29,11 +29,7 @@ namespace ToastNotifications.Displayer
                 Margin = new Thickness(12, 0, 12, 0)
             };
             var timer = new DispatcherTimer { Interval = lifetime };
-            timer.Tick += (sender, e) =>
-            {
-                timer.Stop();
-                Close();
-            };
+            timer.Tick += (sender, e) => Close();
             Closed += (sender, e) => timer.Stop();
             timer.Start();
         }
