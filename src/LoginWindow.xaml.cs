@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Formatting;
@@ -43,9 +44,19 @@ namespace CydeVo
         private async void PostLogin(FormUrlEncodedContent formData)
         {
             BtnLogin.IsEnabled = false;
-            var response = await Singleton.GetInstance().client.PostAsync("admin/login", formData);
-            var msg = await response.Content.ReadAsAsync<Message<Dictionary<string, string>>>(
-                new[] { new JsonMediaTypeFormatter() });
+            Message<Dictionary<string, string>> msg;
+            try
+            {
+                var response = await Singleton.GetInstance().client.PostAsync("admin/login", formData);
+                msg = await response.Content.ReadAsAsync<Message<Dictionary<string, string>>>(
+                    new[] { new JsonMediaTypeFormatter() });
+            }
+            catch (Exception)
+            {
+                BtnLogin.IsEnabled = true;
+                HyMessageBox.ShowDialog("登录失败", "网络请求失败", this);
+                return;
+            }
             BtnLogin.IsEnabled = true;
             if (msg.type != "success")
             {

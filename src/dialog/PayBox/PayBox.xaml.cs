@@ -11,6 +11,7 @@ using System.Windows.Threading;
 using System.Web;
 using System.Net.Http.Formatting;
 using System.Net.Http;
+using ToastNotifications.Messages;
 
 namespace CydeVo.dialog.PayBox
 {
@@ -72,25 +73,38 @@ namespace CydeVo.dialog.PayBox
         /// <param name="qrCode"></param>
         public async void loadQRCodeImage(String qrCode)
         {
-            // The 249x249 size matches the QRCode image; qrCode is encoded because it travels in
-            // the query string.
-            String url = "admin/cardMgr/recharge/getQRCode?content=" + HttpUtility.UrlEncode(qrCode) + "&height=249&width=249";
-            var httpClient = Singleton.GetInstance().client;
-            var data = await httpClient.GetByteArrayAsync(url);
+            try
+            {
+                // The 249x249 size matches the QRCode image; qrCode is encoded because it travels in
+                // the query string.
+                String url = "admin/cardMgr/recharge/getQRCode?content=" + HttpUtility.UrlEncode(qrCode) + "&height=249&width=249";
+                var httpClient = Singleton.GetInstance().client;
+                var data = await httpClient.GetByteArrayAsync(url);
      
 
-            // 创建新的BitmapImage
-            var bitmap = new BitmapImage();
-            // 通过字节数组创建一个用于图片源的新MemoryStream
-            bitmap.BeginInit();
-            MemoryStream ms = new MemoryStream(data);
-            bitmap.StreamSource = ms;
-            bitmap.EndInit();
+                // 创建新的BitmapImage
+                var bitmap = new BitmapImage();
+                // 通过字节数组创建一个用于图片源的新MemoryStream
+                bitmap.BeginInit();
+                MemoryStream ms = new MemoryStream(data);
+                bitmap.StreamSource = ms;
+                bitmap.EndInit();
 
-            QRCode.Source = bitmap;
+                QRCode.Source = bitmap;
+            }
+            catch (Exception)
+            {
+                Singleton.GetInstance().notifier.ShowError("网络请求失败");
+                return;
+            }
 
             // Polling starts only after the image is shown, and runs every five seconds until a
-            // tick reports success.
+            // tick reports success. A box closed during the download has no presentation source
+            // left and starts none.
+            if (PresentationSource.FromVisual(this) == null)
+            {
+                return;
+            }
             dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Tick += new EventHandler(CheckPayResult);
             dispatcherTimer.Interval = new TimeSpan(0, 0, 5);
@@ -101,26 +115,33 @@ namespace CydeVo.dialog.PayBox
         private async void CheckPayResult(object sender, EventArgs e)
         {
 
-            FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>()
-                            {{ "tradeNo",payOrder.payOrderNo}
-                            });
-            // The JSON reply must hold a boolean "isSucc", or the lookup or cast throws.
-            if ((bool)(await Singleton.GetInstance().client.PostAsync("admin/cardMgr/recharge/isSucc", form)
-                .ContinueWith(x => x.Result.Content.ReadAsAsync<Dictionary<object, object>>(
-                             new List<MediaTypeFormatter>() { new JsonMediaTypeFormatter() }
-                            ))).Result["isSucc"])
+            try
             {
-                var window = Owner as MainWindow;
-                window.paySuccess();
-                ClosePayBox();
+                FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>()
+                                {{ "tradeNo",payOrder.payOrderNo}
+                                });
+                // The JSON reply must hold a boolean "isSucc", or the lookup or cast throws.
+                if ((bool)(await Singleton.GetInstance().client.PostAsync("admin/cardMgr/recharge/isSucc", form)
+                    .ContinueWith(x => x.Result.Content.ReadAsAsync<Dictionary<object, object>>(
+                                 new List<MediaTypeFormatter>() { new JsonMediaTypeFormatter() }
+                                ))).Result["isSucc"])
+                {
+                    var window = Owner as MainWindow;
+                    window.paySuccess();
+                    ClosePayBox();
+                }
+            }
+            catch (Exception)
+            {
+                // A failed check or an unexpected reply leaves the answer to the next tick.
             }
 
         }
 
         private void ClosePayBox()
         {
-            // 停止计时器
-            dispatcherTimer.Stop();
+            // 停止计时器; there is none yet while the QR image is still loading.
+            dispatcherTimer?.Stop();
             // 获取父类
             var parent = Owner.Content as Grid;
             // Child 0 is the original content; it leaves the wrapper before it is set back as the
