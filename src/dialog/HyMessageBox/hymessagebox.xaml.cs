@@ -30,7 +30,7 @@ namespace CydeVo.dialog.HyMessageBox
             //父窗体上过度背景全开
             var oldControl = owner.Content as UIElement;
             // Clearing Content detaches the original element so it can join newGrid as child 0,
-            // which HideSettingDialog restores.
+            // which CloseMessageBox restores.
             owner.Content = null;
 
             //创建新的Grid元素
@@ -50,7 +50,7 @@ namespace CydeVo.dialog.HyMessageBox
         /// <summary>
         /// 关闭消息框
         /// </summary>
-        private void HideSettingDialog()
+        private void CloseMessageBox()
         {
             // 获取父类
             var parent = Owner.Content as Grid;
@@ -65,7 +65,7 @@ namespace CydeVo.dialog.HyMessageBox
 
         private void closeBox(object sender, MouseEventArgs e)
         {
-            HideSettingDialog();
+            CloseMessageBox();
         }
     }
 }
