@@ -111,9 +111,9 @@ namespace CydeVo
             container.Children.Add(grid);
             owner.Content = container;
 
-            SettingBox setSetter = new SettingBox();
-            setSetter.Owner = owner;
-            setSetter.ShowDialog();
+            SettingBox settingBox = new SettingBox();
+            settingBox.Owner = owner;
+            settingBox.ShowDialog();
         }
 
         private void CloseSettingBox(object sender, MouseEventArgs e)
