@@ -33,10 +33,10 @@ namespace CydeVo.dialog.PayBox
         /// <summary>
         /// 显示支付二维码
         /// </summary>
-        /// <param name="paryOrder">支付订单</param>
+        /// <param name="payOrder">支付订单</param>
         /// <param name="RechargeMoney">充值金额</param>
         /// <param name="owner">引用父类</param>
-        public static void ShowPayBox(module.PayOrder paryOrder, string RechargeMoney, Window owner)
+        public static void ShowPayBox(module.PayOrder payOrder, string RechargeMoney, Window owner)
         {
             //创建背景层 用于遮罩
             var grid = new Grid()
@@ -58,10 +58,10 @@ namespace CydeVo.dialog.PayBox
             owner.Content = newGrid; //显示在父类
 
             //获取窗体
-            var dialog = new PayBox() { Owner = owner, ReChargeMoney=  {Text=RechargeMoney}, payOrder=paryOrder};
+            var dialog = new PayBox() { Owner = owner, ReChargeMoney=  {Text=RechargeMoney}, payOrder=payOrder};
 
             //加载二维码
-            dialog.loadQRCodeImage(paryOrder.qrCode);
+            dialog.loadQRCodeImage(payOrder.qrCode);
             // loadQRCodeImage returns at its first await, so the dialog opens while the image is
             // still downloading.
             dialog.ShowDialog();
