@@ -86,7 +86,7 @@ namespace CydeVo
             if (hComHandle.ToInt32() > 0)
             {
                 CommClose commClose = dll.Invoke("CommClose", typeof(CommClose)) as CommClose;
-                int i = commClose(hComHandle);
+                commClose(hComHandle);
             }
             CommOpen commOpen = dll.Invoke("CommOpenWithBaut", typeof(CommOpen)) as CommOpen;
             // The \\.\ device prefix lets port names above COM9 open.
